@@ -32,6 +32,10 @@ namespace DPTokensSpareKeyLib
 
         [DispId(0x60020007)]
         public virtual extern void RestoreDefaults();
+
+        public virtual extern void add_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler);
+
+        public virtual extern void remove_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler);
     }
 
     [ComImport]
@@ -52,5 +56,9 @@ namespace DPTokensSpareKeyLib
 
         [DispId(0x6002000A)]
         public virtual extern uint GetKeyboardLayout([In] uint threadId);
+
+        public virtual extern void add_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler);
+
+        public virtual extern void remove_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler);
     }
 }
