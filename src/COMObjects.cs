@@ -6,6 +6,7 @@
  * events goes through the connection-point event provider.
  */
 using System;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 namespace DPTokensSpareKeyLib
@@ -22,19 +23,25 @@ namespace DPTokensSpareKeyLib
         /// the same dispatch members as calls made through the interface.
         /// </summary>
         [DispId(0x60020004)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void SaveQuestion([In] int index, [In] bool bChecked);
 
         [DispId(0x60020005)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void SaveCustomQuestion([In] int index, [In] bool bChecked, [In][MarshalAs(UnmanagedType.BStr)] string bsText, [In] uint threadId);
 
         [DispId(0x60020006)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void SaveDomain([In] int index, [In] bool bChecked);
 
         [DispId(0x60020007)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void RestoreDefaults();
 
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void add_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler);
 
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void remove_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler);
     }
 
@@ -49,16 +56,21 @@ namespace DPTokensSpareKeyLib
         /// DispIds match those on ISpareKeyProvider.
         /// </summary>
         [DispId(0x60020008)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void Enroll([In] uint threadId, [In][MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_DISPATCH)] SpareKeyAnswerModel[] answers);
 
         [DispId(0x60020009)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void Delete();
 
         [DispId(0x6002000A)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern uint GetKeyboardLayout([In] uint threadId);
 
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void add_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler);
 
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void remove_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler);
     }
 }
