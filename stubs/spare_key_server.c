@@ -97,7 +97,7 @@ static uint32_t AddRef(Face *f) { return (uint32_t)++f->server->refs; }
 static uint32_t Release(Face *f) {
     Server *s = f->server;
     if (--s->refs) return (uint32_t)s->refs;
-    for (int i = 0; i < MAX_SINKS; i++) if (s->sinks[i]) CALL(s->sinks[i], 2);
+    /* Sinks still advised are not released: Mono may have freed them already when its finalizer frees the server at unload. */
     free(s);
     return 0;
 }
