@@ -6,12 +6,10 @@
  * looks it up again through Init. Both add and remove lock on this instance.
  */
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Collections;
 using System.Runtime.InteropServices;
 using System.Threading;
-using DPTokensSpareKeyLib;
 
 namespace DPTokensSpareKeyLib {
     internal sealed partial class _ISpareKeyProviderNotify_EventProvider : _ISpareKeyProviderNotify_Event, IDisposable {
@@ -19,7 +17,7 @@ namespace DPTokensSpareKeyLib {
         /// Held weakly, so this provider does not by itself keep the COM object alive; Init reads
         /// its Target.
         /// </summary>
-        System.WeakReference m_wkConnectionPointContainer;
+        WeakReference m_wkConnectionPointContainer;
         /// <summary>
         /// Sinks currently advised; null before Init and after the last sink is removed.
         /// </summary>
@@ -30,17 +28,14 @@ namespace DPTokensSpareKeyLib {
         IConnectionPoint m_ConnectionPoint;
 
         private void Init() {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint connectionPoint = null;
             // Interface ID of the outgoing event interface whose connection point is requested.
-            Guid eventsGuid = new Guid(new Byte[] { 116, 155, 60, 127, 67, 245, 27, 69, 138, 154, 149, 211, 108, 149, 180, 58 });
-            ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_wkConnectionPointContainer.Target).FindConnectionPoint(ref eventsGuid, out connectionPoint);
-            m_ConnectionPoint = connectionPoint;
-            m_aEventSinkHelpers = new System.Collections.ArrayList();
+            Guid eventsGuid = typeof(_ISpareKeyProviderNotify).GUID;
+            ((IConnectionPointContainer)m_wkConnectionPointContainer.Target).FindConnectionPoint(ref eventsGuid, out m_ConnectionPoint);
+            m_aEventSinkHelpers = new ArrayList();
         }
 
         public void add_OnPropertyChanged(_ISpareKeyProviderNotify_OnPropertyChangedEventHandler handler) {
             _ISpareKeyProviderNotify_SinkHelper sinkHelper;
-            int cookie;
             bool lockTaken = false;
             try {
                 // lockTaken makes sure Exit runs only if Enter actually acquired the lock.
@@ -49,11 +44,9 @@ namespace DPTokensSpareKeyLib {
                     Init();
                 }
                 sinkHelper = new _ISpareKeyProviderNotify_SinkHelper();
-                cookie = 0;
                 // Advise registers the sink with the native side and yields the cookie needed to
                 // disconnect it later.
-                m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                sinkHelper.m_dwCookie = cookie;
+                m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                 // The handler is attached after Advise, so a notification raised in between
                 // reaches a sink with no delegate and is dropped.
                 sinkHelper.m_OnPropertyChangedDelegate = handler;
