@@ -5,7 +5,6 @@
  * interfaces. ComSourceInterfaces names the notification interface, so subscribing to the class's
  * events goes through the connection-point event provider.
  */
-using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 

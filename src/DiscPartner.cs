@@ -2,7 +2,6 @@
  * Declares the managed handler type for property-change notifications and the sink object that the
  * native side calls. Each sink forwards to one handler.
  */
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 namespace DPTokensSpareKeyLib
@@ -39,7 +38,6 @@ namespace DPTokensSpareKeyLib
             if (m_OnPropertyChangedDelegate != null)
             {
                 m_OnPropertyChangedDelegate(sender, bsPropertyName);
-                return;
             }
         }
     }

@@ -3,7 +3,6 @@
  * protected areas. Each Save call takes an item index and a checked flag, and RestoreDefaults
  * resets the choices.
  */
-using System;
 using System.Runtime.InteropServices;
 
 namespace DPTokensSpareKeyLib

@@ -2,7 +2,6 @@
  * Declares the dual COM interface for a user's spare key. Enroll sends the answers as a SAFEARRAY
  * of IDispatch objects, and GetKeyboardLayout returns a uint for the given thread.
  */
-using System;
 using System.Runtime.InteropServices;
 
 namespace DPTokensSpareKeyLib

@@ -2,7 +2,6 @@
  * Declares the dispatch-only outgoing interface that the native component calls with a sender
  * object and a property name whenever a property changes.
  */
-using System;
 using System.Runtime.InteropServices;
 
 namespace DPTokensSpareKeyLib
